@@ -1,0 +1,29 @@
+using Microsoft.Win32;
+
+namespace STLView.FileAssociation
+{
+    /// <summary>
+    /// Holds a verb name and its command string, both fixed at construction.
+    /// </summary>
+    public class ProgramVerb
+    {
+        private string command;
+        private string name;
+
+        public string Command
+        {
+            get { return command; }
+        }
+
+        public string Name
+        {
+            get { return name; }
+        }
+
+        public ProgramVerb(string name, string command)
+        {
+            this.name       = name;
+            this.command    = command;
+        }
+    }
+}
