@@ -131,6 +131,33 @@ namespace STLView
             }
         }
 
+        /// <summary>
+        /// The opacity of the front faces, 0 to 1.
+        /// </summary>
+        public float AlphaChannel
+        {
+            get
+            {
+                return meshDiffuse[3];
+            }
+
+            set
+            {
+                meshDiffuse[3] = value;
+            }
+        }
+
+        /// <summary>
+        /// Every triangle's three corners in turn.
+        /// </summary>
+        public Vector[] GlobalPoints
+        {
+            get
+            {
+                return globalPoints;
+            }
+        }
+
         public ModelStats ModelStats
         {
             get
@@ -161,7 +188,7 @@ namespace STLView
         /// </summary>
         public Mesh(Vector[] points, int[] indices, List<Vector> globalPoints)
         {
-            // Alpha stays 1.0, since MeshColor writes only the RGB channels.
+            // Alpha starts at 1.0; MeshColor writes only the RGB channels, AlphaChannel the alpha.
             meshDiffuse = new float[] { DEFAULTCOLOR.R / 255.0f, DEFAULTCOLOR.G / 255.0f, DEFAULTCOLOR.B / 255.0f, 1.0f };
             compDiffuse = new float[] { 1.0f, 1.0f, 1.0f, 1.0f };
 
@@ -233,9 +260,9 @@ namespace STLView
         }
 
         /// <summary>
-        /// Draws mesh
+        /// Draws mesh; a metallic mesh takes its look from the texture the caller has bound.
         /// </summary>
-        public void Draw()
+        public void Draw(bool metallic)
         {
             // Buffers are filled on the first draw and not in the constructor, so GL calls happen
             // only from drawing code, where a context must be current.

@@ -268,6 +268,7 @@ namespace STLView
 					models.ForEach(m =>
 					{
 						m.Reader.Reload();
+						m.Mesh = m.Reader.Mesh;
 					});
 
 					// Reload runs off the UI thread; the refresh and event are marshalled back
@@ -466,6 +467,7 @@ namespace STLView
 							try
 							{
 								model.Reader.Reload();
+								model.Mesh = model.Reader.Mesh;
 								this.BeginInvoke(new Action(this.CallTransformationChanged));
 							}
 							catch(Exception exc)
@@ -494,6 +496,7 @@ namespace STLView
 									m.Transformation = transData.Clone();
 									m.Reader.TransformationMatrix = m.Transformation.GetTransformationMatrix();
 									m.Reader.Reload();
+									m.Mesh = m.Reader.Mesh;
 								}
 
 								this.BeginInvoke(new Action(this.CallTransformationChanged));

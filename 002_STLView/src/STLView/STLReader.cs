@@ -10,6 +10,16 @@ namespace STLView
     {
         public Mesh Mesh { get; private set; }
 
+        public string FileName { get; private set; }
+
+        /// <summary>
+        /// Applied to every corner while reading.
+        /// </summary>
+        public Matrix4 TransformationMatrix { get; set; } = new Matrix4();
+
+        private bool transform;       // whether TransformationMatrix moves anything
+        private bool mirror;          // whether it turns the triangles inside out
+
         public STLReader()
         {
         }
@@ -19,6 +29,9 @@ namespace STLView
             // Cleared first so that a failed or cancelled read leaves no mesh from an earlier
             // file.
             this.Mesh = null;
+            this.FileName = fileName;
+            transform = !TransformationMatrix.IsUnit;
+            mirror = TransformationMatrix.Determinant < 0;
             FormMain.ReportProgress("Reading STL File");
 
             using (FileStream fileStr = File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -56,6 +69,129 @@ namespace STLView
                     this.Mesh = ReadBinaryFile(fileStr, fileName);
                 }
             }
+        }
+
+        /// <summary>
+        /// Reads FileName again with the current TransformationMatrix; the new mesh keeps the
+        /// colour and transparency of the old one.
+        /// </summary>
+        public void Reload()
+        {
+            Mesh oldMesh = this.Mesh;
+            ReadFile(FileName);
+            if (oldMesh != null)
+            {
+                this.Mesh.MeshColor = oldMesh.MeshColor;
+                this.Mesh.AlphaChannel = oldMesh.AlphaChannel;
+            }
+        }
+
+        /// <summary>
+        /// Writes the triangles of all files, each with its matrix applied, into one binary or
+        /// ASCII STL file.
+        /// </summary>
+        public static void ConvertFiles(string outFileName, bool binary, Matrix4[] matrices, string[] fileNames)
+        {
+            List<Vector> corners = new List<Vector>();
+            STLReader reader = new STLReader();
+            for (int i = 0; i < fileNames.Length; i++)
+            {
+                reader.TransformationMatrix = matrices[i];
+                reader.ReadFile(fileNames[i]);
+                corners.AddRange(reader.Mesh.GlobalPoints);
+            }
+
+            FormMain.ReportProgress("Writing STL File");
+            int triangleCount = corners.Count / 3;
+            Vector normal = new Vector();
+            using (FileStream fileStr = File.Create(outFileName))
+            {
+                if (binary)
+                {
+                    BinaryWriter writer = new BinaryWriter(fileStr);
+                    byte[] header = new byte[80];
+                    Encoding.ASCII.GetBytes("Binary STL written by STLView").CopyTo(header, 0);
+                    writer.Write(header);
+                    writer.Write(triangleCount);
+                    for (int i = 0; i < triangleCount; i++)
+                    {
+                        reader.CalcNormal(corners[3 * i], corners[3 * i + 1], corners[3 * i + 2], normal);
+                        foreach (Vector v in new[] { normal, corners[3 * i], corners[3 * i + 1], corners[3 * i + 2] })
+                        {
+                            writer.Write(v.X);
+                            writer.Write(v.Y);
+                            writer.Write(v.Z);
+                        }
+                        writer.Write((ushort)0);
+                    }
+                    writer.Flush();
+                }
+                else
+                {
+                    StreamWriter writer = new StreamWriter(fileStr, Encoding.ASCII);
+                    writer.WriteLine("solid STLView");
+                    for (int i = 0; i < triangleCount; i++)
+                    {
+                        reader.CalcNormal(corners[3 * i], corners[3 * i + 1], corners[3 * i + 2], normal);
+                        writer.WriteLine("facet normal " + FormatVector(normal));
+                        writer.WriteLine("  outer loop");
+                        for (int j = 0; j < 3; j++)
+                            writer.WriteLine("    vertex " + FormatVector(corners[3 * i + j]));
+                        writer.WriteLine("  endloop");
+                        writer.WriteLine("endfacet");
+                    }
+                    writer.WriteLine("endsolid STLView");
+                    writer.Flush();
+                }
+            }
+            FormMain.ProgressFinished();
+        }
+
+        private static string FormatVector(Vector v)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0:e6} {1:e6} {2:e6}", v.X, v.Y, v.Z);
+        }
+
+        /// <summary>
+        /// Moves the triangle's corners by TransformationMatrix. Where the matrix mirrors, two
+        /// corners swap places, so the corner order and the normal taken from it still face out.
+        /// </summary>
+        private void TransformTriangle(Vector[] corners)
+        {
+            if (!transform)
+                return;
+
+            foreach (Vector corner in corners)
+            {
+                Vector moved = TransformationMatrix * corner;
+                corner.X = moved.X;
+                corner.Y = moved.Y;
+                corner.Z = moved.Z;
+            }
+            if (mirror)
+            {
+                Vector swap = new Vector(corners[1]);
+                corners[1].X = corners[2].X;
+                corners[1].Y = corners[2].Y;
+                corners[1].Z = corners[2].Z;
+                corners[2].X = swap.X;
+                corners[2].Y = swap.Y;
+                corners[2].Z = swap.Z;
+            }
+        }
+
+        /// <summary>
+        /// Turns a normal read from the file as the matrix turns the corners.
+        /// </summary>
+        private void TransformNormal(Vector normal)
+        {
+            if (!transform)
+                return;
+
+            Vector turned = TransformationMatrix.GetRotationMatrix() * normal;
+            normal.X = turned.X;
+            normal.Y = turned.Y;
+            normal.Z = turned.Z;
         }
 
         public void ConvertFile(string inFileName, string outFileName)
@@ -142,7 +278,9 @@ namespace STLView
                         if (!ParseVector(vec2, v2)) throw new ArgumentException("Could not parse vector 2!");
                         if (!ParseVector(vec3, v3)) throw new ArgumentException("Could not parse vector 3!");
 
-                        CalcNormal(vec1, vec2, vec3, normal);
+                        TransformTriangle(cashedVecs);
+                        if (!CalcNormal(vec1, vec2, vec3, normal))
+                            TransformNormal(normal);
 
                         AddVectors(map, indices, globalVectors, cashedVecs);
                     }
@@ -246,10 +384,12 @@ namespace STLView
                 offset += 12;
                 vec3.Load(fileData, offset);
                 offset += 12;
+                TransformTriangle(cashedVecs);
 
                 if (!CalcNormal(vec1, vec2, vec3, normal))
                 {
                     normal.Load(fileData, startPos); // if wrong normal, use the read one
+                    TransformNormal(normal);
                 }
 
                 AddVectors(map, indices, globalVectors, cashedVecs);

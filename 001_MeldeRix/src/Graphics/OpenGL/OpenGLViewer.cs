@@ -1754,6 +1754,7 @@ namespace MeldeRix.Graphics.OpenGL
             }
 
             GL.PushAttrib(AttribMask.AllAttribBits);
+            GL.Disable(EnableCap.Lighting);
 
             GL.Enable(EnableCap.Blend);
             // The grid is translucent and does not write depth, so objects drawn after it still
