@@ -27,6 +27,8 @@ namespace STLView
             viewer.Dock = DockStyle.Fill;
             splitContainer.Panel2.Controls.Add(viewer);
             meshRenderer = new MeshRenderer(viewer);
+            // Normals are drawn for each model whose own flag the tree sets.
+            Mesh.ShowNormals = true;
 
             modelManager.ModelsLoaded += modelManager_ModelsLoaded;
             modelManager.ModelRemoved += modelManager_ModelRemoved;
@@ -139,8 +141,7 @@ namespace STLView
 
         private void modelManager_ModelPropertiesChanged(object sender, EventArgs e)
         {
-            viewer.Invalidate();
-            UpdateStats();
+            RedrawAndRefresh();
         }
 
         private void modelManager_TransformationChanged(object sender, EventArgs e)

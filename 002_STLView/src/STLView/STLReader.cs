@@ -463,7 +463,9 @@ namespace STLView
             foreach (Vector v in vectors)
             {
                 Vector gv = new Vector(v);
-                globalVectors.Add(gv);
+                // A copy of its own, so the normals summed into the merged vertex below leave the
+                // flat-shading corner with its face's normal.
+                globalVectors.Add(new Vector(v));
 
                 int idx;
                 if (!map.TryGetValue(v, out idx))
