@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Threading;
 using System.Windows.Forms;
@@ -9,27 +10,45 @@ using Xunit;
 namespace STLView.Tests
 {
     /// <summary>
-    /// Runs window tests on a thread of their own and pumps its messages while they wait.
+    /// Runs window tests one after another on one thread of their own, which lives as long as the
+    /// test run: Mono's Windows Forms posts to the first thread that made a control. The tests pump
+    /// that thread's messages while they wait.
     /// </summary>
     static class Ui
     {
+        static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            Thread thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
         public static void Run(Action action)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
             {
-                try
+                work.Add(() =>
                 {
-                    action();
-                }
-                catch (Exception exc)
-                {
-                    error = exc;
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception exc)
+                    {
+                        error = exc;
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
             if (error != null)
                 throw new Exception(error.Message, error);
         }
