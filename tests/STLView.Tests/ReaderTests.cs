@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace STLView.Tests
@@ -125,14 +124,10 @@ namespace STLView.Tests
         public void RecentFilesComeMostRecentFirstWithoutRepeats()
         {
             string a = StlFiles.TempFile(), b = StlFiles.TempFile();
-            string[] before = RegAccess.GetMRU();
             RegAccess.AddMRU(a);
             RegAccess.AddMRU(b);
             RegAccess.AddMRU(a);
             string[] files = RegAccess.GetMRU();
-            foreach (string file in before.Reverse())
-                RegAccess.AddMRU(file);
-
             Assert.Equal(new[] { a, b }, new[] { files[0], files[1] });
             Assert.Single(files, f => f == a);
         }
