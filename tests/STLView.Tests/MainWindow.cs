@@ -16,7 +16,7 @@ namespace STLView.Tests
         public OpenGLViewer Viewer;
         public TreeView Tree;
         public List<string> Dialogs = new List<string>();
-        public Action<Form> OnDialog;
+        public Queue<Action<Form>> DialogHandlers = new Queue<Action<Form>>();
 
         public static void Run(Action<MainWindow> test)
         {
@@ -30,29 +30,78 @@ namespace STLView.Tests
                     window.Viewer = Find<OpenGLViewer>(form).Single();
                     window.Tree = Find<TreeView>(window.Manager).Single();
 
-                    // Modal dialogs are handed to OnDialog, or closed, from inside their own loop.
+                    // Each modal dialog goes to the next handler, or is closed, from inside its own loop.
+                    HashSet<Form> seen = new HashSet<Form>();
                     Timer timer = new Timer { Interval = 100 };
                     timer.Tick += (sender, e) =>
                     {
                         foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
                         {
-                            if (open == form || !open.Visible || window.Dialogs.Contains(open.GetHashCode().ToString()))
+                            if (open == form || !open.Visible || !seen.Add(open))
                                 continue;
-                            window.Dialogs.Add(open.GetHashCode().ToString());
                             window.Dialogs.Add(open.GetType().Name);
-                            if (window.OnDialog != null)
-                                window.OnDialog(open);
-                            else
-                                open.Close();
+                            // Run from the dialog's own loop, not from this tick, so that a dialog
+                            // the handler opens in turn gets its tick too.
+                            Action<Form> handler = window.DialogHandlers.Count > 0 ? window.DialogHandlers.Dequeue() : f => f.Close();
+                            open.BeginInvoke(handler, open);
                         }
                     };
                     timer.Start();
-                    Ui.Pump(200);
-                    test(window);
-                    timer.Stop();
-                    form.Close();
+                    try
+                    {
+                        Ui.Pump(200);
+                        test(window);
+                    }
+                    finally
+                    {
+                        timer.Dispose();
+                        form.Close();
+                    }
                 }
             });
+        }
+
+        public static void Click(Form dialog, string text)
+        {
+            Find<Button>(dialog).First(b => b.Text == text).PerformClick();
+        }
+
+        /// <summary>
+        /// Fills in and confirms the save dialog.
+        /// </summary>
+        public static void SaveAs(Form dialog, string fileName, int typeIndex)
+        {
+            ComboBox[] boxes = Find<ComboBox>(dialog).ToArray();
+            boxes[0].SelectedIndex = typeIndex;
+            boxes[1].Text = fileName;
+            Click(dialog, "Save");
+        }
+
+        public System.Drawing.Color Pixel(int x, int y)
+        {
+            Viewer.MakeCurrent();
+            byte[] pixel = new byte[4];
+            OpenTK.Graphics.OpenGL.GL.ReadPixels(x, Viewer.ClientSize.Height - 1 - y, 1, 1,
+                OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, pixel);
+            return System.Drawing.Color.FromArgb(pixel[0], pixel[1], pixel[2]);
+        }
+
+        /// <summary>
+        /// Draws the view again and counts the pixels of one colour in it.
+        /// </summary>
+        public int CountPixels(System.Drawing.Color color)
+        {
+            Viewer.Refresh();
+            Viewer.MakeCurrent();
+            int width = Viewer.ClientSize.Width, height = Viewer.ClientSize.Height;
+            byte[] pixels = new byte[width * height * 4];
+            OpenTK.Graphics.OpenGL.GL.ReadPixels(0, 0, width, height,
+                OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, pixels);
+            int count = 0;
+            for (int i = 0; i < pixels.Length; i += 4)
+                if (pixels[i] == color.R && pixels[i + 1] == color.G && pixels[i + 2] == color.B)
+                    count++;
+            return count;
         }
 
         public static IEnumerable<T> Find<T>(Control parent) where T : Control

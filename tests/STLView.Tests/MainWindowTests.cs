@@ -90,11 +90,11 @@ namespace STLView.Tests
                 // Off the diagonal that splits the top face into two triangles.
                 int x = window.Viewer.ClientSize.Width / 2 + window.Viewer.ClientSize.Height / 5, y = window.Viewer.ClientSize.Height / 2;
                 window.Viewer.Refresh();
-                System.Drawing.Color solid = ViewerPixel(window, x, y);
+                System.Drawing.Color solid = window.Pixel(x, y);
                 Assert.True(solid.B > solid.R + 50, "solid: " + solid);
                 window.Menu("Wireframe");
                 window.Viewer.Refresh();
-                System.Drawing.Color wire = ViewerPixel(window, x, y);
+                System.Drawing.Color wire = window.Pixel(x, y);
                 Assert.True(Math.Abs(wire.B - wire.R) < 20, "wireframe: " + wire);
                 window.Menu("Solid");
 
@@ -104,15 +104,6 @@ namespace STLView.Tests
                 window.Menu("Flat Shading");
                 Assert.Equal("Vertices: 8  Triangles: 12", window.Stats);
             });
-        }
-
-        static System.Drawing.Color ViewerPixel(MainWindow window, int x, int y)
-        {
-            window.Viewer.MakeCurrent();
-            byte[] pixel = new byte[4];
-            OpenTK.Graphics.OpenGL.GL.ReadPixels(x, window.Viewer.ClientSize.Height - 1 - y, 1, 1,
-                OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, pixel);
-            return System.Drawing.Color.FromArgb(pixel[0], pixel[1], pixel[2]);
         }
     }
 }
