@@ -17,6 +17,26 @@ namespace STLView.Tests
         }
 
         [Fact]
+        public void TheMainWindowLoadsTheFilesTheProgramWasStartedWith()
+        {
+            string fileName = StlFiles.Cube(10);
+            System.Reflection.MethodInfo setParameters = typeof(Program).GetProperty("StartupParameters").GetSetMethod(true);
+            setParameters.Invoke(null, new object[] { new[] { fileName } });
+            try
+            {
+                MainWindow.Run(window =>
+                {
+                    Assert.True(Ui.PumpUntil(() => window.Root.Nodes.Count == 1));
+                    Assert.Equal(fileName, window.ModelOf(0).FileName);
+                });
+            }
+            finally
+            {
+                setParameters.Invoke(null, new object[] { null });
+            }
+        }
+
+        [Fact]
         public void OpeningFilesFillsTheTreeAndFitsTheCamera()
         {
             string binary = StlFiles.Cube(20), ascii = StlFiles.Cube(10, 30, false), broken = StlFiles.TempFile();

@@ -167,8 +167,21 @@ namespace STLView.Tests
                 Assert.Equal(1, ups);
                 Assert.True(overs > 0);
 
+                // A handler that takes over the drag gets the moves, and the camera stays.
+                int moves = 0;
+                bool takeOver = true;
+                viewer.PickMouseDownCustom += (sender, args) => args.TriggerPickMouseMoveEvents = takeOver;
+                viewer.PickMouseMoveCustom += (sender, args) => { moves++; Assert.Equal(250, args.StartX); };
+                CameraView held = viewer.CurrentView;
+                viewer.Down(MouseButtons.Left, 250, 120);
+                viewer.Move(MouseButtons.Left, 260, 130);
+                viewer.Up(MouseButtons.Left, 260, 130);
+                Assert.Equal(1, moves);
+                Assert.Same(held, viewer.CurrentView);
+
                 // Right drag pans the scene with the cursor.
                 viewer.SetCameraMode(OpenGLViewer.CameraModes.ViewTopAndFit, false);
+                takeOver = false;
                 Vector2f start = ScreenOf(viewer, new Vectorf(10, 10, 0));
                 viewer.Move(MouseButtons.None, 100, 100);
                 viewer.Down(MouseButtons.Right, 100, 100);
