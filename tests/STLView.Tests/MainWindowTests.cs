@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using MeldeRix;
 using Xunit;
 
 namespace STLView.Tests
@@ -54,9 +53,8 @@ namespace STLView.Tests
                 Assert.Equal(window.ModelOf(1).Mesh.MeshColor, window.Root.Nodes[1].ForeColor);
                 Assert.Equal("Vertices: 16  Triangles: 24", window.Stats);
 
-                Vectorf center = window.Viewer.CurrentView.CameraCenter;
-                Assert.Equal(20, center.X, 2);
-                Assert.Equal(10, center.Z, 2);
+                Assert.True(Ui.PumpUntil(() => Math.Abs(window.Viewer.CurrentView.CameraCenter.X - 20) < 1e-2
+                                               && Math.Abs(window.Viewer.CurrentView.CameraCenter.Z - 10) < 1e-2), "camera fits both");
                 Assert.Equal(binary, RegAccess.GetMRU()[1]);
                 Assert.Equal(ascii, RegAccess.GetMRU()[0]);
             });

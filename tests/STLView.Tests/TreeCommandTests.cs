@@ -50,7 +50,8 @@ namespace STLView.Tests
             {
                 window.Load(StlFiles.Cube(10));
                 window.Menu("Top");
-                Ui.Pump(800);
+                Assert.True(Ui.PumpUntil(() => Math.Abs(window.Viewer.CurrentView.CameraEye.X - window.Viewer.CurrentView.CameraCenter.X) < 1e-3));
+                Ui.Pump(300);
                 int x = window.Viewer.ClientSize.Width / 2 + 20, y = window.Viewer.ClientSize.Height / 2;
                 window.Viewer.Refresh();
                 System.Drawing.Color opaque = window.Pixel(x, y);
