@@ -79,11 +79,7 @@ namespace STLView.Tests
 
         public System.Drawing.Color Pixel(int x, int y)
         {
-            Viewer.MakeCurrent();
-            byte[] pixel = new byte[4];
-            OpenTK.Graphics.OpenGL.GL.ReadPixels(x, Viewer.ClientSize.Height - 1 - y, 1, 1,
-                OpenTK.Graphics.OpenGL.PixelFormat.Rgba, OpenTK.Graphics.OpenGL.PixelType.UnsignedByte, pixel);
-            return System.Drawing.Color.FromArgb(pixel[0], pixel[1], pixel[2]);
+            return ViewerTests.FramePixel(Viewer, x, y);
         }
 
         /// <summary>

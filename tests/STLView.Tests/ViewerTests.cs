@@ -54,7 +54,7 @@ namespace STLView.Tests
         /// <summary>
         /// Reads the last frame back; Mesa keeps it in the back buffer after the swap.
         /// </summary>
-        static Color FramePixel(OpenGLViewer viewer, int x, int y)
+        internal static Color FramePixel(OpenGLViewer viewer, int x, int y)
         {
             viewer.MakeCurrent();
             byte[] pixel = new byte[4];
