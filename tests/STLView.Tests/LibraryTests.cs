@@ -39,6 +39,7 @@ namespace STLView.Tests
         {
             public ImplicitNullable<double> Size;
             public ImplicitNullable<DayOfWeek> Day;
+            public ImplicitNullable<AttributeTargets> Targets;
         }
 
         [Fact]
@@ -46,13 +47,24 @@ namespace STLView.Tests
         {
             XmlSerializer serializer = new XmlSerializer(typeof(Settings));
             StringWriter text = new StringWriter();
-            serializer.Serialize(text, new Settings { Size = 1.5, Day = DayOfWeek.Friday });
+            serializer.Serialize(text, new Settings { Size = 1.5, Day = DayOfWeek.Friday, Targets = AttributeTargets.Class | AttributeTargets.Method });
 
             Assert.Contains("<Size>1.5</Size>", text.ToString());
             Settings back = (Settings)serializer.Deserialize(new StringReader(text.ToString()));
             Assert.True(back.Size.HasValue);
             Assert.Equal(1.5, (double)back.Size);
             Assert.Equal(DayOfWeek.Friday, back.Day.Value);
+            Assert.Equal(AttributeTargets.Class | AttributeTargets.Method, back.Targets.Value);
+            Assert.True(back.Day.Equals(back.Day));
+            Assert.True(back.Day.Equals((ImplicitNullable<DayOfWeek>)DayOfWeek.Friday));
+
+            // A field left empty reads back empty.
+            text = new StringWriter();
+            serializer.Serialize(text, new Settings { Day = DayOfWeek.Friday });
+            back = (Settings)serializer.Deserialize(new StringReader(text.ToString()));
+            Assert.False(back.Size.HasValue);
+            Assert.False(back.Targets.HasValue);
+            Assert.True(back.Size.Equals(new ImplicitNullable<double>()));
         }
 
         class CountingRenderer : Renderer

@@ -217,6 +217,14 @@ namespace STLView.Tests
                 Assert.False(OpenGLUtilities.PickPoint(2, 2, 2, 400, 300, out info));
                 Assert.Null(info);
 
+                // Beside the square's top right corner only the diagonal neighbour is on it.
+                int right = 250, top = 100;
+                while (OpenGLUtilities.PickPoint(right + 1, 100, out info)) right++;
+                while (OpenGLUtilities.PickPoint(250, top - 1, out info)) top--;
+                Assert.False(OpenGLUtilities.PickPoint(right + 1, top - 1, 1, 400, 300, out info));
+                Assert.True(OpenGLUtilities.PickPoint(right + 1, top - 1, 2, 400, 300, out info));
+                Assert.Equal(7, info.Id);
+
                 Vectorf point = new Vectorf(20, -10, 0);
                 Vectorf window = OpenGLUtilities.Project(point);
                 Vectorf back = OpenGLUtilities.Unproject(window);
@@ -227,6 +235,13 @@ namespace STLView.Tests
                 Assert.Equal(300 - window.Y, screen.Y, 3);
                 Assert.Equal(20, again.X, 0);
                 Assert.Equal(-10, again.Y, 0);
+                viewer.Up(MouseButtons.Middle, 0, 0);
+
+                // Seen from below, the translucent checkerboard lies in front of the square.
+                viewer.SetCameraMode(OpenGLViewer.CameraModes.ViewBottomAndFit, false);
+                viewer.Down(MouseButtons.Middle, 0, 0);
+                Assert.True(OpenGLUtilities.PickPoint(250, 100, out info));
+                Assert.Equal(7, info.Id);
                 viewer.Up(MouseButtons.Middle, 0, 0);
             });
         }

@@ -29,6 +29,7 @@ namespace MeldeRix.Util
         {
             bgwCameraAnimator.WorkerSupportsCancellation = true;
             bgwCameraAnimator.DoWork += new DoWorkEventHandler(bgwCameraAnimator_DoWork);
+            bgwCameraAnimator.RunWorkerCompleted += new RunWorkerCompletedEventHandler(bgwCameraAnimator_RunWorkerCompleted);
         }
         #endregion
 
@@ -44,8 +45,8 @@ namespace MeldeRix.Util
             {
                 cameraAnimations.Add(animation);
             }
-            // If the worker is finishing its last pass, IsBusy can still be true, so the new move
-            // may wait until another call starts the worker.
+            // If the worker is finishing its last pass, IsBusy can still be true; its completion
+            // then starts it again for the new move.
             if (!bgwCameraAnimator.IsBusy)
                 bgwCameraAnimator.RunWorkerAsync();
         }
@@ -110,6 +111,14 @@ namespace MeldeRix.Util
             }
             catch (Exception)
             {
+            }
+        }
+        private void bgwCameraAnimator_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            lock (cameraAnimations)
+            {
+                if (cameraAnimations.Count > 0 && !bgwCameraAnimator.IsBusy)
+                    bgwCameraAnimator.RunWorkerAsync();
             }
         }
         private bool CanInterpolateEasily(CameraAnimation animation)

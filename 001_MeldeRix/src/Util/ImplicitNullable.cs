@@ -119,6 +119,13 @@ namespace MeldeRix.Util
 		/// <param name="reader">The XmlReader stream from which the instance is deserialized.</param>
 		public void ReadXml(XmlReader reader)
         {
+            // An empty element is an empty instance, as WriteXml writes it.
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+
             if (v is IXmlSerializable item)
             {
                 // item is a boxed copy of v. Reading into it leaves v unchanged, so the result is
@@ -150,8 +157,12 @@ namespace MeldeRix.Util
 		/// <param name="writer">The XmlWriter stream to which the instance is serialized.</param>
 		public void WriteXml(XmlWriter writer)
         {
-            // An empty instance is written as default(T), such as "0" for int, and reads back with
-            // HasValue true.
+            // An empty instance is written as an empty element and reads back empty.
+            if (!hasValue)
+            {
+                return;
+            }
+
             if (v is IXmlSerializable item)
             {
                 item.WriteXml(writer);
@@ -162,8 +173,8 @@ namespace MeldeRix.Util
                 if (typeof(T).IsEnum)
                 {
                     // Enum.GetName returns null for a value with no named member, such as a flag
-                    // combination.
-                    valString = Enum.GetName(typeof(T), GetValueOrDefault());
+                    // combination; ToString then gives "A, B" or the number, which Enum.Parse reads.
+                    valString = Enum.GetName(typeof(T), GetValueOrDefault()) ?? GetValueOrDefault().ToString();
                 }
                 else
                 {
@@ -238,8 +249,9 @@ namespace MeldeRix.Util
         /// <returns>true if the specified <see cref="Object"/> is equal to the current instance; otherwise, false.</returns>
         public override bool Equals(object obj)
         {
-            // A held value is compared with obj itself, so obj should be a boxed T. An empty
-            // instance equals only null.
+            // A held value is compared with obj itself, so obj should be a boxed T; another instance
+            // is compared by its value. An empty instance equals only null or another empty one.
+            if (obj is ImplicitNullable<T> other) obj = other.hasValue ? (object)other.v : null;
             return (!HasValue && obj == null) ||
                 (HasValue && v.Equals(obj));
         }

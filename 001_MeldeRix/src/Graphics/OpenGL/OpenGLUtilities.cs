@@ -69,10 +69,10 @@ namespace MeldeRix.Graphics.OpenGL
             pickingInfo = null;
             for (int circle = 0; (circle != delta) && (pickingInfo == null); circle++)
             {
-                int xx = x;
-                int yy = y;
                 for (int k = 0; k != 8; k++)
                 {
+                    int xx = x;
+                    int yy = y;
                     switch (k)
                     {
                         case 0:
@@ -205,8 +205,8 @@ namespace MeldeRix.Graphics.OpenGL
             Glu.UnProject(winDelta, modelview, projection, viewport, out sceneDelta);
 
             float r = 0, g = 0, b = 0;
-            // Each channel is read as a float in 0 to 1 and scaled by 255 with truncation,
-            // rebuilding the byte colour and from it the id.
+            // Each channel is read as a float in 0 to 1, scaled by 255 and rounded, rebuilding the
+            // byte colour and from it the id.
             GL.ReadPixels(
                 (int)winX, (int)winY, 1, 1,
                 OpenTK.Graphics.OpenGL.PixelFormat.Red,
@@ -225,9 +225,9 @@ namespace MeldeRix.Graphics.OpenGL
                 PixelType.Float,
                 ref b);
 
-            byte redByte = (byte)(r * 255);
-            byte greenByte = (byte)(g * 255);
-            byte blueByte = (byte)(b * 255);
+            byte redByte = (byte)Math.Round(r * 255);
+            byte greenByte = (byte)Math.Round(g * 255);
+            byte blueByte = (byte)Math.Round(b * 255);
 
             int id;
             ColorToId(out id, redByte, greenByte, blueByte);

@@ -573,6 +573,7 @@ namespace MeldeRix.Graphics.OpenGL
                             // disagree.
                             fontScaleFactor /= ((float)logicalPixelsX / 96);
                         }
+                        GestureInterop.ReleaseDC(IntPtr.Zero, screenContext);
                     }
                 }
                 catch { }
@@ -1104,7 +1105,7 @@ namespace MeldeRix.Graphics.OpenGL
             GL.PushMatrix();
             GL.MultMatrix(ref focusMatrix);
             GL.MultMatrix(ref wcsMatrix);
-            DrawCheckerboard();
+            if (!isPicking) DrawCheckerboard();
             if (this.ShowCoordinateSystem)
             {
                 DrawAxes(isPicking);
@@ -1145,9 +1146,10 @@ namespace MeldeRix.Graphics.OpenGL
         {
             e.Graphics.Clear(Color.Black);
             text = String.Format("OpenGL paint error!\r\n\r\n{0}", text);
-            e.Graphics.DrawString(text, new Font("Arial", 9.75f), Brushes.OrangeRed,
-                                  new RectangleF(5, 5, this.ClientRectangle.Width - 10,
-                                                 this.ClientRectangle.Height - 10));
+            using (Font font = new Font("Arial", 9.75f))
+                e.Graphics.DrawString(text, font, Brushes.OrangeRed,
+                                      new RectangleF(5, 5, this.ClientRectangle.Width - 10,
+                                                     this.ClientRectangle.Height - 10));
         }
 
         protected override void OnSizeChanged( EventArgs e )
@@ -1180,11 +1182,13 @@ namespace MeldeRix.Graphics.OpenGL
         
         protected override void OnGotFocus(EventArgs args)
         {
+            base.OnGotFocus(args);
             HasFocus = true;
         }
         
         protected override void OnLostFocus(EventArgs args)
         {
+            base.OnLostFocus(args);
             HasFocus = false;
             // Losing focus clears the button state and ends the pick. Otherwise a button released
             // outside the control would leave a drag stuck on.
@@ -1646,7 +1650,7 @@ namespace MeldeRix.Graphics.OpenGL
                     PrintAxisValue(new Vectorf((float)-x, 0, 0), "-" + axisLabel);
                 }
                 GL.Begin(BeginMode.Lines);
-                GL.Color3(0.8f, 0, 0);
+                GL.Color3(XAxisColor2(usePicking));
                 GL.Vertex3(x, 0, max_z*0.02f);
                 GL.Vertex3(x, 0, -max_z*0.02f);
 
@@ -1667,7 +1671,7 @@ namespace MeldeRix.Graphics.OpenGL
                     PrintAxisValue(new Vectorf(0, (float)-y, 0), "-" + axisLabel);
                 }
                 GL.Begin(BeginMode.Lines);
-                GL.Color3(0f, 0.8f, 0);
+                GL.Color3(YAxisColor2(usePicking));
                 GL.Vertex3(0d, y, max_z*0.02f);
                 GL.Vertex3(0d, y, -max_z*0.02f);
 
@@ -1688,7 +1692,7 @@ namespace MeldeRix.Graphics.OpenGL
                     PrintAxisValue(new Vectorf(0, 0, (float)-z), "-" + axisLabel);
                 }
                 GL.Begin(BeginMode.Lines);
-                GL.Color3(0f, 0, 0.8f);
+                GL.Color3(ZAxisColor2(usePicking));
                 GL.Vertex3(0d, max_y*0.02f, z);
                 GL.Vertex3(0d, -max_y*0.02f, z);
                 GL.Vertex3(0d, max_y*0.02f, -z);
@@ -2176,11 +2180,9 @@ namespace MeldeRix.Graphics.OpenGL
 
 
         /// <summary>
-        /// Checks Major &gt;= 6 and Minor &gt;= 2 separately, so a version such as 10.0 fails the
-        /// Minor test and takes the legacy WM_GESTURE path. Any change here moves touch handling
-        /// between the pointer and legacy branches.
+        /// True from version 6.2 on, 10.0 included; older versions take the legacy WM_GESTURE path.
         /// </summary>
-        private static readonly bool SupportsNewGestureAPI = Environment.OSVersion.Version.Major >= 6 && Environment.OSVersion.Version.Minor >= 2;
+        private static readonly bool SupportsNewGestureAPI = Environment.OSVersion.Version >= new Version(6, 2);
         Dictionary<UInt32, GestureInterop.PointerInfo> pointerInfos = new Dictionary<uint, GestureInterop.PointerInfo>();
         bool inhibitMouseEvents = false;
 
