@@ -75,6 +75,18 @@ namespace STLView.Tests
                 Assert.Equal(30, window.ModelOf(0).Mesh.MeshMax.Z);
                 Assert.Equal(System.Drawing.Color.Orange, window.ModelOf(0).Mesh.MeshColor);
 
+                // A file gone since it was opened: the reload says so, the model stays, and once
+                // the file is back it reloads in its colour.
+                File.Delete(fileName);
+                window.Menu("Reload");
+                Assert.True(Ui.PumpUntil(() => window.MessageBoxes == 1));
+                Mesh kept = window.ModelOf(0).Mesh;
+                Assert.Equal(30, kept.MeshMax.Z);
+                File.Copy(StlFiles.Cube(30), fileName);
+                window.Menu("Reload");
+                Assert.True(Ui.PumpUntil(() => window.ModelOf(0).Mesh != kept));
+                Assert.Equal(System.Drawing.Color.Orange, window.ModelOf(0).Mesh.MeshColor);
+
                 window.Menu("Clear");
                 Assert.Empty(window.Root.Nodes);
                 Assert.Equal("Vertices: 0  Triangles: 0", window.Stats);

@@ -54,7 +54,7 @@ namespace STLView
       bindings.Add(tbMirrorOffset.DataBindings.Add("Text", TransformationData, "MirrorOffset", true, DataSourceUpdateMode.OnValidation));
       bindings.Add(tbScaleFactor.DataBindings.Add("Text", TransformationData, "ScaleFactor", true, DataSourceUpdateMode.OnValidation));
 
-      // Setting Checked raises the radio handlers, which overwrite RotX, RotY and RotZ with the
+      // Checking a radio button raises its handler, which overwrites RotX, RotY and RotZ with the
       // unit vector of that axis; for (0, 3, 0) the data becomes (0, 1, 0).
       rbRotX.Checked = rot.IsAxis(Vector.Axis.X);
       rbRotY.Checked = rot.IsAxis(Vector.Axis.Y);
@@ -189,8 +189,10 @@ namespace STLView
       try
       {
         // Raised on both checking and unchecking; the custom axis boxes are editable only while no
-        // main axis is chosen.
+        // main axis is chosen, and only checking sets the axis.
         tbRotX.Enabled = tbRotY.Enabled = tbRotZ.Enabled = !((RadioButton)sender).Checked;
+        if (!((RadioButton)sender).Checked)
+          return;
 
         TransformationData.RotX = 1;
         TransformationData.RotY = 0;
@@ -213,6 +215,8 @@ namespace STLView
       try
       {
         tbRotX.Enabled = tbRotY.Enabled = tbRotZ.Enabled = !((RadioButton)sender).Checked;
+        if (!((RadioButton)sender).Checked)
+          return;
 
         TransformationData.RotX = 0;
         TransformationData.RotY = 1;
@@ -233,6 +237,8 @@ namespace STLView
       try
       {
         tbRotX.Enabled = tbRotY.Enabled = tbRotZ.Enabled = !((RadioButton)sender).Checked;
+        if (!((RadioButton)sender).Checked)
+          return;
 
         TransformationData.RotX = 0;
         TransformationData.RotY = 0;
@@ -299,17 +305,20 @@ namespace STLView
 
     private void rbMirrorX_CheckedChanged(object sender, EventArgs e)
     {
-      TransformationData.MirrorAxis = TransformationData.Axis.X;
+      if (((RadioButton)sender).Checked)
+        TransformationData.MirrorAxis = TransformationData.Axis.X;
     }
 
     private void rbMirrorY_CheckedChanged(object sender, EventArgs e)
     {
-      TransformationData.MirrorAxis = TransformationData.Axis.Y;
+      if (((RadioButton)sender).Checked)
+        TransformationData.MirrorAxis = TransformationData.Axis.Y;
     }
 
     private void rbMirrorZ_CheckedChanged(object sender, EventArgs e)
     {
-      TransformationData.MirrorAxis = TransformationData.Axis.Z;
+      if (((RadioButton)sender).Checked)
+        TransformationData.MirrorAxis = TransformationData.Axis.Z;
     }
   }
 }

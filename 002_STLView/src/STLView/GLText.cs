@@ -88,6 +88,7 @@ internal class GLText
         Marshal.GetLastWin32Error();
 
         SelectObject(hdc, oldFont);
+        ReleaseDC(IntPtr.Zero, hdc);
 
         Marshal.GetLastWin32Error();
 
@@ -102,6 +103,9 @@ internal class GLText
 
     [DllImport("user32.dll")]
     private static extern IntPtr GetDC(IntPtr hWnd);
+
+    [DllImport("user32.dll")]
+    private static extern int ReleaseDC(IntPtr hWnd, IntPtr hDC);
 
     [DllImport("gdi32.dll", ExactSpelling = true, SetLastError = true)]
     private static extern IntPtr SelectObject(IntPtr hdc, IntPtr hgdiobj);

@@ -248,8 +248,10 @@ namespace STLView
             vertexVBO = -1;
             normalVBO = -1;
             lineVBO = -1;
+            lineIndexVBO = -1;
             vertexCount = -1;
 
+            globalIndexVBO = -1;
             globalVertexVBO = -1;
             globalNormalVBO = -1;
 

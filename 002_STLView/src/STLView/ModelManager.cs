@@ -265,11 +265,25 @@ namespace STLView
 			ThreadPool.QueueUserWorkItem(
 				x =>
 				{
-					models.ForEach(m =>
+					try
 					{
-						m.Reader.Reload();
-						m.Mesh = m.Reader.Mesh;
-					});
+						models.ForEach(m =>
+						{
+							m.Reader.Reload();
+							m.Mesh = m.Reader.Mesh;
+						});
+					}
+					catch(OperationCanceledException)
+					{
+					}
+					catch(Exception exc)
+					{
+						FormMain.ShowException(exc);
+					}
+					finally
+					{
+						FormMain.ProgressFinished();
+					}
 
 					// Reload runs off the UI thread; the refresh and event are marshalled back
 					// because they touch the tree.

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.ComponentModel;
+using System.Threading;
 
 namespace STLView
 {
@@ -46,7 +47,8 @@ namespace STLView
 
         private static void form_Shown(object sender, EventArgs e)
         {
-            // close loader
+            // close loader, once the worker has made its window: Invoke needs the handle
+            SpinWait.SpinUntil(() => loaderForm.IsHandleCreated);
             loaderForm.Invoke(new Action(() => { loaderForm.Close(); }));
 
             // un-minimize the form and become the focus

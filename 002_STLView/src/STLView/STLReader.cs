@@ -78,7 +78,16 @@ namespace STLView
         public void Reload()
         {
             Mesh oldMesh = this.Mesh;
-            ReadFile(FileName);
+            try
+            {
+                ReadFile(FileName);
+            }
+            catch
+            {
+                // A failed reload keeps the old mesh, so the next one still finds its colour.
+                this.Mesh = oldMesh;
+                throw;
+            }
             if (oldMesh != null)
             {
                 this.Mesh.MeshColor = oldMesh.MeshColor;
@@ -237,7 +246,7 @@ namespace STLView
 
                     string line = sr.ReadLine();
                     if (string.IsNullOrEmpty(line))
-                        break;
+                        continue;
 
                     // Counts characters read, to drive progress. For example, 5000 of 20000 gives
                     // 25 percent.

@@ -97,11 +97,20 @@ namespace TDx.TDxInput {
 
 		#region Implementation
 		/// <summary>
-		/// Suppresses finalization of this instance.
+		/// Disconnects the sinks still advised, releases the connection point and suppresses
+		/// finalization of this instance.
 		/// </summary>
 		[ComVisible( true )]
 		public void Dispose() {
-			// Sinks stay advised until each handler is removed.
+			lock(this)
+			if (m_ConnectionPoint != null) {
+				foreach (_ISimpleDeviceEvents_SinkHelper s in m_aEventSinkHelpers) {
+					m_ConnectionPoint.Unadvise(s.m_dwCookie);
+				}
+				Marshal.ReleaseComObject(m_ConnectionPoint);
+				m_ConnectionPoint = null;
+				m_aEventSinkHelpers = null;
+			}
 			GC.SuppressFinalize(this);
 		}
 		#endregion
